@@ -507,7 +507,7 @@ namespace Pellano.Pic.Firmware.Updater
                         int seconds = bar.Value % 60;
                         lbl.Text = string.Format("{0:d2}:{1:d2}", minutes, seconds);
                         Application.DoEvents();
-                    } while (!context.Task.Wait(1000));
+                    } while (!Task.WhenAny(context.Task).Wait(1000));
 
                     bar.Value = bar.Maximum;
                     Application.DoEvents();
@@ -615,10 +615,10 @@ namespace Pellano.Pic.Firmware.Updater
                     btn.Text = "Отмена";
                     btn.Tag = context;
 
-                    // For example, a 71,680-byte image gives 71680 / 1024 = 70, then 70 / 7 = 10.
-                    // An image under 7168 bytes gives 0, so the first tick raises the maximum to
+                    // For example, a 71,680-byte image gives 71680 / 1024 = 70, then 70 * 7 = 490.
+                    // An image under 1024 bytes gives 0, so the first tick raises the maximum to
                     // 1.
-                    bar.Maximum = stmImage.Length / 1024 / 7; // грубо - 1024 байт редактировки за семь секунд
+                    bar.Maximum = stmImage.Length / 1024 * 7; // грубо - 1024 байт редактировки за семь секунд
                     bar.Value = 0;
                     lbl.Text = "00:00";
 
@@ -649,7 +649,7 @@ namespace Pellano.Pic.Firmware.Updater
                         int seconds = bar.Value % 60;
                         lbl.Text = string.Format("{0:d2}:{1:d2}", minutes, seconds);
                         Application.DoEvents();
-                    } while (!context.Task.Wait(1000));
+                    } while (!Task.WhenAny(context.Task).Wait(1000));
 
                     bar.Value = bar.Maximum;
                     Application.DoEvents();
