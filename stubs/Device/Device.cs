@@ -162,12 +162,12 @@ namespace Pellano.Pic.DeviceStandIn
 				{
 					return;
 				}
-				string[] fields = Encoding.ASCII.GetString(request, 2, Math.Max(request.Length - 2, 0)).Split('\0');
-				if (request.Length < 2 || request[1] != 2 || fields.Length < 2)
+				// Only write requests are served.
+				if (request.Length < 4 || request[1] != 2)
 				{
-					SendError(_tftp, client, 4, "Only write requests are served");
 					continue;
 				}
+				string[] fields = Encoding.ASCII.GetString(request, 2, request.Length - 2).Split('\0');
 				IPEndPoint peer = client;
 				new Thread(() => Receive(peer, fields[0], fields[1])) { IsBackground = true }.Start();
 			}
@@ -191,19 +191,9 @@ namespace Pellano.Pic.DeviceStandIn
 					{
 						IPEndPoint from = null;
 						byte[] packet = socket.Receive(ref from);
-						if (!from.Equals(client))
-						{
-							SendError(socket, from, 5, "Unknown transfer ID");
-							continue;
-						}
 						if (packet.Length >= 4 && packet[1] == 5)
 						{
 							Console.WriteLine("TFTP {0}: cancelled by the client: {1}", fileName, Encoding.ASCII.GetString(packet, 4, packet.Length - 4).TrimEnd('\0'));
-							return;
-						}
-						if (packet.Length < 4 || packet[1] != 3)
-						{
-							SendError(socket, from, 4, "Data expected");
 							return;
 						}
 						ushort number = (ushort)(packet[2] << 8 | packet[3]);
@@ -230,17 +220,6 @@ namespace Pellano.Pic.DeviceStandIn
 					Console.WriteLine("TFTP {0}: {1}", fileName, ex.Message);
 				}
 			}
-		}
-
-		private static void SendError(UdpClient socket, IPEndPoint to, ushort code, string message)
-		{
-			byte[] text = Encoding.ASCII.GetBytes(message);
-			byte[] packet = new byte[5 + text.Length];
-			packet[1] = 5;
-			packet[2] = (byte)(code >> 8);
-			packet[3] = (byte)code;
-			text.CopyTo(packet, 4);
-			socket.Send(packet, packet.Length, to);
 		}
 	}
 }

@@ -45,24 +45,16 @@ namespace Tftp.Net
 
 	public class TftpErrorPacket
 	{
-		public ushort ErrorCode { get; private set; }
-		public string ErrorMessage { get; private set; }
+		internal readonly byte[] Bytes;
 
 		public TftpErrorPacket(ushort errorCode, string errorMessage)
 		{
-			ErrorCode = errorCode;
-			ErrorMessage = errorMessage;
-		}
-
-		internal byte[] ToBytes()
-		{
-			byte[] message = Encoding.ASCII.GetBytes(ErrorMessage ?? string.Empty);
-			byte[] packet = new byte[5 + message.Length];
-			packet[1] = 5;
-			packet[2] = (byte)(ErrorCode >> 8);
-			packet[3] = (byte)ErrorCode;
-			message.CopyTo(packet, 4);
-			return packet;
+			byte[] message = Encoding.ASCII.GetBytes(errorMessage);
+			Bytes = new byte[5 + message.Length];
+			Bytes[1] = 5;
+			Bytes[2] = (byte)(errorCode >> 8);
+			Bytes[3] = (byte)errorCode;
+			message.CopyTo(Bytes, 4);
 		}
 	}
 
@@ -136,7 +128,7 @@ namespace Tftp.Net
 		{
 			_data = data;
 			_started = true;
-			new Thread(Run) { IsBackground = true, Name = "TFTP upload " + _fileName }.Start();
+			new Thread(Run) { IsBackground = true }.Start();
 		}
 
 		public void Cancel(TftpErrorPacket reason)
@@ -145,8 +137,7 @@ namespace Tftp.Net
 			{
 				return;
 			}
-			byte[] packet = reason.ToBytes();
-			_socket.Send(packet, packet.Length, _peer ?? _server);
+			_socket.Send(reason.Bytes, reason.Bytes.Length, _peer ?? _server);
 			_socket.Close();
 		}
 
