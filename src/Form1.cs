@@ -92,16 +92,23 @@ namespace Pellano.Pic.Firmware.Updater
 
 				// The package is opened as a zip archive whatever its extension. Each selection
 				// extracts it into a new randomly named folder under the temp path.
-				using (ZipArchive archive = ZipFile.OpenRead(edtMainFileName.Text))
+				try
 				{
-					string tempWorkPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()); // создаем временную папку для работы с файлом
-					archive.ExtractToDirectory(tempWorkPath);
+					using (ZipArchive archive = ZipFile.OpenRead(edtMainFileName.Text))
+					{
+						string tempWorkPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()); // создаем временную папку для работы с файлом
+						archive.ExtractToDirectory(tempWorkPath);
 
-					// Only the top level of the package is searched, and the first match of each
-					// pattern is taken. A missing file yields null.
-					_mainImageFileName = Directory.GetFiles(tempWorkPath, "main*.uet", SearchOption.TopDirectoryOnly).FirstOrDefault();
-					_mpfsImageFileName = Directory.GetFiles(tempWorkPath, "mpfs*.bin", SearchOption.TopDirectoryOnly).FirstOrDefault();
-					_stmImageFileName = Directory.GetFiles(tempWorkPath, "stm*.uet", SearchOption.TopDirectoryOnly).FirstOrDefault();
+						// Only the top level of the package is searched, and the first match of each
+						// pattern is taken. A missing file yields null.
+						_mainImageFileName = Directory.GetFiles(tempWorkPath, "main*.uet", SearchOption.TopDirectoryOnly).FirstOrDefault();
+						_mpfsImageFileName = Directory.GetFiles(tempWorkPath, "mpfs*.bin", SearchOption.TopDirectoryOnly).FirstOrDefault();
+						_stmImageFileName = Directory.GetFiles(tempWorkPath, "stm*.uet", SearchOption.TopDirectoryOnly).FirstOrDefault();
+					}
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show("Ошибка:\r\n" + ex.Message);
 				}
 			}
 			// All three buttons are enabled and then disabled again for each missing image. A
@@ -378,6 +385,7 @@ namespace Pellano.Pic.Firmware.Updater
 						context.Timer = null;
 						if (btn != null)
 						{
+							btn.Tag = null;
 							btn.Text = context.BtnDefaultText;
 						}
 					});
@@ -530,8 +538,7 @@ namespace Pellano.Pic.Firmware.Updater
                     if (response.IsSuccessStatusCode)
                     {
                         string content = await response.Content.ReadAsStringAsync();
-                        // Success is judged by this phrase in the body. A non-success status code
-                        // adds nothing to the label and shows no message.
+                        // Success is judged by this phrase in the body.
                         if (content.Contains("MPFS Update Successful"))
                         {
                             lbl.Text += " OK";
@@ -542,6 +549,11 @@ namespace Pellano.Pic.Firmware.Updater
                             MessageBox.Show("Прошивка не удалась");
                         }
                     }
+                    else
+                    {
+                        lbl.Text += " ERROR";
+                        MessageBox.Show("Прошивка не удалась:\r\n" + (int)response.StatusCode + " " + response.ReasonPhrase);
+                    }
                 }
                 finally
                 {
@@ -549,6 +561,7 @@ namespace Pellano.Pic.Firmware.Updater
                     // the Tag so the next click starts a new upload.
                     btn.Text = context.BtnDefaultText;
                     btn.Tag = null;
+                    context.HttpClient?.Dispose();
                 }
             }
             catch (Exception ex)
@@ -702,6 +715,7 @@ namespace Pellano.Pic.Firmware.Updater
                 {
                     btn.Text = context.BtnDefaultText;
                     btn.Tag = null;
+                    context.HttpClient?.Dispose();
                 }
             }
             catch (Exception ex)

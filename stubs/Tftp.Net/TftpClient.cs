@@ -107,7 +107,7 @@ namespace Tftp.Net
 		public int BlockSize { get; set; } = 512;
 		public long ExpectedSize { get; set; }
 		public object UserContext { get; set; }
-		public bool WasStarted { get { return _started && _ended == 0; } }
+		public bool WasStarted { get { return _started; } }
 
 		private readonly IPEndPoint _server;
 		private readonly string _fileName;

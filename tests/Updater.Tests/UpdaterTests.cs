@@ -81,6 +81,10 @@ namespace Pellano.Pic.Firmware.Updater.Tests
 				d.Choose("btnSelectMainImage", FormDriver.Package(new Dictionary<string, byte[]> { { "main1.uet", Image(10) }, { "mpfs1.bin", Image(10) } }));
 				Assert.True(d.Get<Button>("btnFlashMain").Enabled && d.Get<Button>("btnFlashMpfs").Enabled);
 				Assert.False(d.Get<Button>("btnFlashStm").Enabled);
+
+				d.Choose("btnSelectMainImage", FormDriver.TempFile("broken.elm", Image(10)));
+				Assert.False(d.Get<Button>("btnFlashMain").Enabled || d.Get<Button>("btnFlashMpfs").Enabled || d.Get<Button>("btnFlashStm").Enabled);
+				Assert.StartsWith("Ошибка:", Assert.Single(d.Messages));
 			});
 		}
 
@@ -225,7 +229,12 @@ namespace Pellano.Pic.Firmware.Updater.Tests
 				Label stm = d.Get<Label>("lblFlashStmStatus");
 				d.Click("btnFlashStm");
 				d.WaitFor(() => stm.Text == "ERROR");
-				Assert.Equal(new[] { "Прошивка не удалась", "Прошивка не удалась. Ошибка (17): IMAGE_INVALID_DATA_LEN." }, d.Messages);
+
+				d.Get<TextBox>("edtWebAdminPasswd").Text = "wrong";
+				d.Click("btnFlashMpfs");
+				d.WaitFor(() => d.Messages.Count == 3);
+				Assert.Matches(@"^\d\d:\d\d ERROR$", mpfs.Text);
+				Assert.Equal(new[] { "Прошивка не удалась", "Прошивка не удалась. Ошибка (17): IMAGE_INVALID_DATA_LEN.", "Прошивка не удалась:\r\n401 Unauthorized" }, d.Messages);
 			});
 		}
 	}
