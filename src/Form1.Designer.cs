@@ -37,7 +37,7 @@ namespace Pellano.Pic.Firmware.Updater
 			this.btnSelectMainImage = new System.Windows.Forms.Button();
 			this.label5 = new System.Windows.Forms.Label();
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
-			this.button1 = new System.Windows.Forms.Button();
+			this.btnPing = new System.Windows.Forms.Button();
 			this.edtDeviceIp = new System.Windows.Forms.TextBox();
 			this.label3 = new System.Windows.Forms.Label();
 			this.label1 = new System.Windows.Forms.Label();
@@ -265,7 +265,7 @@ namespace Pellano.Pic.Firmware.Updater
 			// 
 			// groupBox1
 			// 
-			this.groupBox1.Controls.Add(this.button1);
+			this.groupBox1.Controls.Add(this.btnPing);
 			this.groupBox1.Controls.Add(this.edtDeviceIp);
 			this.groupBox1.Controls.Add(this.label3);
 			this.groupBox1.Controls.Add(this.label1);
@@ -281,15 +281,15 @@ namespace Pellano.Pic.Firmware.Updater
 			this.groupBox1.TabStop = false;
 			this.groupBox1.Text = "Настройки";
 			// 
-			// button1
+			// btnPing
 			// 
-			this.button1.Location = new System.Drawing.Point(240, 17);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(75, 23);
-			this.button1.TabIndex = 127;
-			this.button1.Text = "ping";
-			this.button1.UseVisualStyleBackColor = true;
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.btnPing.Location = new System.Drawing.Point(240, 17);
+			this.btnPing.Name = "btnPing";
+			this.btnPing.Size = new System.Drawing.Size(75, 23);
+			this.btnPing.TabIndex = 127;
+			this.btnPing.Text = "ping";
+			this.btnPing.UseVisualStyleBackColor = true;
+			this.btnPing.Click += new System.EventHandler(this.btnPing_Click);
 			// 
 			// edtDeviceIp
 			// 
@@ -428,7 +428,7 @@ namespace Pellano.Pic.Firmware.Updater
 		private System.Windows.Forms.TextBox edtWebAdminPasswd;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.TextBox edtWebAdminLogin;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button btnPing;
 		private System.Windows.Forms.Label label9;
 		private System.Windows.Forms.Button btnFlashStm;
 		private System.Windows.Forms.ProgressBar barFlashStmStatus;

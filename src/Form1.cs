@@ -777,7 +777,7 @@ namespace Pellano.Pic.Firmware.Updater
         /// Sends up to 10 echo requests, each with a 120 ms timeout and a 31-byte payload. It stops
         /// at the first reply, so an unreachable device takes at least about 1.2 s to report.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void btnPing_Click(object sender, EventArgs e)
 		{
 			IPAddress deviceIP;
 

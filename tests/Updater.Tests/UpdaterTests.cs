@@ -48,9 +48,9 @@ namespace Pellano.Pic.Firmware.Updater.Tests
 		{
 			FormDriver.Run(d =>
 			{
-				d.Click("button1");
+				d.Click("btnPing");
 				d.Get<TextBox>("edtDeviceIp").Text = "";
-				d.Click("button1");
+				d.Click("btnPing");
 				Assert.Equal(new[] { "Устройство доступно", "Задан некорректный ip-адрес устройства" }, d.Messages);
 			});
 		}
