@@ -296,7 +296,7 @@ namespace Pellano.Pic.Firmware.Updater
 				transfer.RetryTimeout = new TimeSpan(0, 0, 2);
 				transfer.TransferMode = TftpTransferMode.octet;
 				transfer.BlockSize = 512;
-				transfer.ExpectedSize = (int)image.Length;
+				transfer.ExpectedSize = image.Length;
 				transfer.UserContext = context;
 				transfer.OnStart += (forTransfer) =>
 				{
